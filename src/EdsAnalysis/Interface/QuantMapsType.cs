@@ -1,0 +1,10 @@
+namespace ChemiSemSal.EdsAnalysis.Interface;
+
+public enum QuantMapsType
+{
+    /// <summary>
+    /// Selects whether quant maps show atomic or weight percent.
+    /// </summary>
+    AtomicPercentage,
+    WeightPercentage,
+}
