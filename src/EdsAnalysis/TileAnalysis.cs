@@ -180,7 +180,7 @@ namespace ChemiSemSal.EdsAnalysis
 
                     var elementColoringConfig = new ElementColoringConfigClass
                     {
-                        AtomicNumber = (uint) element.AtomicNumber,
+                        AtomicNumber = element.AtomicNumber,
                         LineFamily = lineFamily,
                         Color = element.Color.ToMaColor(),
                         Blended = true
