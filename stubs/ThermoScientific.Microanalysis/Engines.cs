@@ -240,17 +240,22 @@ namespace ThermoScientific.Microanalysis.gen
                 }
             }
 
-            double[] totals = Enumerable.Range(0, elements.Length)
-                .Select(e => Enumerable.Range(0, amounts.GetLength(0)).Sum(s => amounts[s, e]))
+            int segmentCount = amounts.GetLength(0);
+            double[] segmentTotals = Enumerable.Range(0, segmentCount)
+                .Select(s => Enumerable.Range(0, elements.Length).Sum(e => amounts[s, e]))
+                .ToArray();
+            double[] elementTotals = Enumerable.Range(0, elements.Length)
+                .Select(e => Enumerable.Range(0, segmentCount).Sum(s => amounts[s, e]))
                 .ToArray();
 
             return elements.Select((_, e) =>
             {
-                double SegmentShare(int s) =>
-                    Percent(amounts[s, e], Enumerable.Range(0, elements.Length).Sum(other => amounts[s, other]));
+                ushort[] segmentShares = Enumerable.Range(0, segmentCount)
+                    .Select(s => (ushort) Math.Round(Percent(amounts[s, e], segmentTotals[s])))
+                    .ToArray();
 
-                ushort[] pixels = segments.Select(s => (ushort) Math.Round(SegmentShare(s))).ToArray();
-                return new ElementImage(Resolution, pixels, Percent(totals[e], totals.Sum()));
+                return new ElementImage(Resolution, segments.Select(s => segmentShares[s]).ToArray(),
+                    Percent(elementTotals[e], elementTotals.Sum()));
             }).ToArray();
         }
 
