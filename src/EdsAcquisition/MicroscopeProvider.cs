@@ -102,7 +102,7 @@ namespace ChemiSemSal.EdsAcquisition
                 // Process domain isolation is currently needed to prevent
                 // system crash while dealing with offline store files.
 
-                _domainSetup = new AppDomainSetup {ApplicationBase = _microscopeSubfolderName};
+                _domainSetup = new AppDomainSetup {ApplicationBase = Path.GetDirectoryName(_microscopeAssemblyFilePath)};
                 // The instance returned from the other domain is a proxy, which stops working once
                 // the domain is unloaded.
                 _domain = AppDomain.CreateDomain("MicroscopeDomain", null, _domainSetup);

@@ -72,8 +72,10 @@ namespace ChemiSemSal.EdsAcquisition
 
                 if (fileVersion != null)
                 {
-                    // Throws if the file version string is not in the form System.Version expects.
-                    return new System.Version(fileVersion);
+                    // The numeric version is read, since the version string may be comma separated
+                    // or carry a suffix.
+                    return new System.Version(fileVersionInfo.FileMajorPart, fileVersionInfo.FileMinorPart,
+                        fileVersionInfo.FileBuildPart, fileVersionInfo.FilePrivatePart);
                 }
             }
 

@@ -158,12 +158,16 @@ namespace ChemiSemSal.EdsAnalysis
         private static ulong GetTileTotalCounts(string dataFilePath)
         {
             // The reader is opened only to read the total count, and it is finalized straight
-            // after.
+            // after, also when that read fails.
             EdsSpectrumReader reader = MaComFactories.Instance.SpectrumReaderFactory.CreateSpectrumReader(dataFilePath, 2000, 1);
-            ulong totalCounts = reader.Info.TotalCounts;
-
-            reader.Finalize();
-            return totalCounts;
+            try
+            {
+                return reader.Info.TotalCounts;
+            }
+            finally
+            {
+                reader.Finalize();
+            }
         }
         
         /// <summary>

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Text;
 using System.Threading.Tasks;
+using ChemiSemSal.EdsAcquisition;
 using ChemiSemSal.EdsAcquisition.Interface;
 using Xunit;
 
@@ -36,6 +38,40 @@ namespace ChemiSemSal.Tests
 
             var error = await Assert.ThrowsAsync<InvalidOperationException>(() => first.Save(NewTileFolder()));
             Assert.Equal("ChemiSem context was unexpectedly invalidated.", error.Message);
+        }
+
+        [Fact]
+        public void PlatformBinaryWithACommaSeparatedFileVersionGivesItsVersion()
+        {
+            // The platform folders are read once a domain, so the check runs in a new domain that
+            // sees a copy of the platform binary whose version string reads "37,0,0,28300".
+            string? platformFolder = Environment.GetEnvironmentVariable("FBT_BINCURRENT");
+            string commaFolder = NewTileFolder();
+            Directory.CreateDirectory(commaFolder);
+            Encoding bytes = Encoding.GetEncoding(28591);
+            string binary = bytes.GetString(File.ReadAllBytes(Path.Combine(platformFolder!, "libxTInstrument.dll")));
+            binary = binary.Replace(bytes.GetString(Encoding.Unicode.GetBytes("37.0.0.28300")),
+                bytes.GetString(Encoding.Unicode.GetBytes("37,0,0,28300")));
+            File.WriteAllBytes(Path.Combine(commaFolder, "libxTInstrument.dll"), bytes.GetBytes(binary));
+
+            Environment.SetEnvironmentVariable("FBT_BINCURRENT", commaFolder);
+            AppDomain domain = AppDomain.CreateDomain("PlatformCheck", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(ReportThePlatformVersion);
+                Assert.Equal(new Version(37, 0, 0, 28300), domain.GetData("version"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                Environment.SetEnvironmentVariable("FBT_BINCURRENT", platformFolder);
+                Directory.Delete(commaFolder, true);
+            }
+        }
+
+        private static void ReportThePlatformVersion()
+        {
+            AppDomain.CurrentDomain.SetData("version", MicroscopeVersionProvider.TryGetVersion());
         }
     }
 }

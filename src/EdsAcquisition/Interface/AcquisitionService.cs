@@ -84,12 +84,22 @@ namespace ChemiSemSal.EdsAcquisition.Interface
                     microscope.ForceNewContext();
                     EdsMicroscopeInterfaces.IContext context = microscope.GetActiveContext();
 
-                    if (!context.IsValid)
+                    EdsMicroscopeInterfaces.ISpectrumSource spectrumSource;
+                    try
                     {
-                        throw new InvalidOperationException("Current context is already invalidated.");
-                    }
+                        if (!context.IsValid)
+                        {
+                            throw new InvalidOperationException("Current context is already invalidated.");
+                        }
 
-                    EdsMicroscopeInterfaces.ISpectrumSource spectrumSource = microscope.GetSpectrumSource();
+                        spectrumSource = microscope.GetSpectrumSource();
+                    }
+                    catch
+                    {
+                        // Until the acquisition takes it over, the fetched context is disposed here.
+                        context.Dispose();
+                        throw;
+                    }
 
                     // The returned object takes ownership of the context and disposes it; the
                     // microscope stays owned by the provider.
