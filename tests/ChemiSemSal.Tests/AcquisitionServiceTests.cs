@@ -48,11 +48,11 @@ namespace ChemiSemSal.Tests
             string? platformFolder = Environment.GetEnvironmentVariable("FBT_BINCURRENT");
             string commaFolder = NewTileFolder();
             Directory.CreateDirectory(commaFolder);
-            Encoding bytes = Encoding.GetEncoding(28591);
-            string binary = bytes.GetString(File.ReadAllBytes(Path.Combine(platformFolder!, "libxTInstrument.dll")));
-            binary = binary.Replace(bytes.GetString(Encoding.Unicode.GetBytes("37.0.0.28300")),
-                bytes.GetString(Encoding.Unicode.GetBytes("37,0,0,28300")));
-            File.WriteAllBytes(Path.Combine(commaFolder, "libxTInstrument.dll"), bytes.GetBytes(binary));
+            Encoding latin1 = Encoding.GetEncoding(28591);
+            string binary = latin1.GetString(File.ReadAllBytes(Path.Combine(platformFolder!, "libxTInstrument.dll")));
+            binary = binary.Replace(latin1.GetString(Encoding.Unicode.GetBytes("37.0.0.28300")),
+                latin1.GetString(Encoding.Unicode.GetBytes("37,0,0,28300")));
+            File.WriteAllBytes(Path.Combine(commaFolder, "libxTInstrument.dll"), latin1.GetBytes(binary));
 
             Environment.SetEnvironmentVariable("FBT_BINCURRENT", commaFolder);
             AppDomain domain = AppDomain.CreateDomain("PlatformCheck", null, AppDomain.CurrentDomain.SetupInformation);
