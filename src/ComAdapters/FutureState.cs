@@ -1,8 +1,3 @@
-using Common.ComAdapters;
-using ThermoScientific.Microanalysis.gen;
-
-using FutureIntf = ThermoScientific.Microanalysis.gen.MaFuture;
-
 namespace ChemiSemSal.ComAdapters;
 
 /// <summary>
