@@ -30,7 +30,7 @@ namespace ChemiSemSal.EdsAcquisition
         public static System.Version TryGetVersion()
         {
             System.Version? version = null;
-            bool allLocationsHaveBeenChecked = false;
+            bool versionFound = false;
 
             // Stops at the first folder that has the binary with a version; later folders are
             // checked only when earlier ones do not.
@@ -45,10 +45,10 @@ namespace ChemiSemSal.EdsAcquisition
                     {
                         // Expected case in the release environment.
                         version = candidateVersion;
-                        allLocationsHaveBeenChecked = true;
+                        versionFound = true;
                     }
 
-                    if (allLocationsHaveBeenChecked)
+                    if (versionFound)
                     {
                         break;
                     }
