@@ -182,15 +182,13 @@ namespace ChemiSemSal.EdsAnalysis
                     EdsLineFamily lineFamily =
                         _periodicTable.GetDefaultLine(element.AtomicNumber);
 
-                    var elementColoringConfig = new ElementColoringConfigClass
+                    return new ElementColoringConfigClass
                     {
                         AtomicNumber = element.AtomicNumber,
                         LineFamily = lineFamily,
                         Color = element.Color.ToMaColor(),
                         Blended = true
                     };
-
-                    return elementColoringConfig;
                 })
                 .OfType<IElementColoringConfig>()
                 .ToArray();
