@@ -56,7 +56,7 @@ namespace ChemiSemSal.EdsAcquisition
         private static string TryGetProtoString(string activeConfiguration)
         {
             return RegistryHelper.TryGetRegistryValue(
-                $@"SOFTWARE\RENDARIO\SystemControl\configurations\{activeConfiguration}",
+                $@"{ConfigurationsKey}\{activeConfiguration}",
                 ProtoStringValueName) as string;
         }
         
